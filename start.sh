@@ -1,13 +1,13 @@
 #!/usr/bin/env bash
-# Builds the page and serves the site folder (SITE, default src) at http://127.0.0.1:PORT/UI.Sign.Web/
+# Builds and serves the site folder (SITE, default src) at http://127.0.0.1:PORT/UI.Sign.Web/
 # (PORT, default 8080) through fastcgi-mono-server4 behind nginx, until stopped.
 set -e
 cd "$(dirname "$0")"
 SITE=$(realpath "${SITE:-src}")
 PORT=${PORT:-8080}
 FCGI_PORT=$((PORT + 1000))
-dotnet build src -nologo -v q
-[ -f "$SITE/App_Data/HPAGFC.db" ] || sqlite3 "$SITE/App_Data/HPAGFC.db" < src/App_Data/Sign.sql
+dotnet build "$SITE" -nologo -v q
+[ -f "$SITE/App_Data/HPAGFC.db" ] || sqlite3 "$SITE/App_Data/HPAGFC.db" < "$SITE/App_Data/Sign.sql"
 
 RUN=$(mktemp -d)
 trap 'kill $(jobs -p) 2>/dev/null; wait; rm -rf "$RUN"' EXIT

@@ -1,7 +1,6 @@
 #!/usr/bin/env bash
-# Builds, serves two copies of the site through start.sh and checks each job of FrmSignProxy.aspx with curl.
+# Builds and serves two copies of the site through start.sh and checks each job of FrmSignProxy.aspx with curl.
 cd "$(dirname "$0")"
-dotnet build src -nologo -v q > /dev/null || exit 1
 T=$(mktemp -d)
 trap 'kill $(jobs -p) 2>/dev/null; wait; rm -rf "$T"' EXIT
 pass=0
@@ -10,9 +9,9 @@ fail=0
 # hpagfc: the HPAGFC deployment with its forms and menu; test: a connection string without HPAGFC
 for site in hpagfc test; do
     cp -r src "$T/$site"
-    rm -rf "$T/$site/obj" "$T/$site/App_Data/"*.db
-    sqlite3 "$T/$site/App_Data/HPAGFC.db" < src/App_Data/Sign.sql
+    rm -rf "$T/$site/bin" "$T/$site/obj" "$T/$site/App_Data/"*.db
 done
+sqlite3 "$T/hpagfc/App_Data/HPAGFC.db" < src/App_Data/Sign.sql
 sqlite3 "$T/hpagfc/App_Data/HPAGFC.db" "
 INSERT INTO ActMain VALUES (115, '1150001', ''), (115, '1150002', 'TCase'), (115, '1150004', '');
 INSERT INTO ActVisa1 VALUES (115, '1150001', 1);
@@ -20,7 +19,6 @@ INSERT INTO SysMenu VALUES (1, 'Sign/A1.aspx', '公務', '簽證', '主計', '')
     (3, 'Sign/S8.aspx', '公務', '簽證', '承辦人', ''), (4, 'Sign/None.aspx', '公務', '簽證', '無權限', ''),
     (5, 'Sign/V1.aspx', '公務', '再簽', '主計', ''), (6, 'Fund/A1.aspx', '基金', '簽證', '主計', '');"
 sed -i 's/HPAGFC\.db/Sign.db/' "$T/test/Web.config"
-mv "$T/test/App_Data/HPAGFC.db" "$T/test/App_Data/Sign.db"
 SITE=$T/hpagfc PORT=18080 ./start.sh > "$T/hpagfc.log" 2>&1 &
 SITE=$T/test PORT=18090 ./start.sh > "$T/test.log" 2>&1 &
 for port in 18080 18090; do
@@ -56,5 +54,6 @@ check 18080 '' 200 'alert("表單編號空白")'
 check 18080 '?sn=B9999999&FormType=A1' 200 'alert("無法找到該筆資料，已被過濾掉。")'
 check 18080 '?sn=B1150001&FormType=R9' 200 'alert("找不到單元可顯示該筆資料。")'
 
+[ "$fail" -eq 0 ] || cat "$T"/*.log
 echo "$pass passed, $fail failed"
 [ "$fail" -eq 0 ]
