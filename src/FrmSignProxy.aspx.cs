@@ -96,7 +96,7 @@ namespace UI.Sign.Web
                                 {
                                     urlParam = urlParam + "&";
                                 }
-                                urlParam = urlParam + key + "=" + Request.QueryString[key];
+                                urlParam = urlParam + HttpUtility.UrlEncode(key) + "=" + HttpUtility.UrlEncode(Request.QueryString[key]);
 
                                 intParamCount = intParamCount + 1;
                             }
@@ -111,7 +111,7 @@ namespace UI.Sign.Web
                     {
                         FormName = "再簽";
                         string[] tempAry = acmWordNum.Split('-');
-                        if (tempAry.Length > -1)
+                        if (tempAry.Length > 1)
                         {
                             acmWordNum = tempAry[0];
                             acmNo1 = ToolsFun.StrFun.atoi(tempAry[1]);
@@ -190,10 +190,10 @@ namespace UI.Sign.Web
                 {
                     MenuPath = dt.Rows[0]["mnuUrl"].ToString();
                     MenuID = dt.Rows[0]["PK_MnuNo"].ToString();
-                    Redirect = "../" + MenuPath + "?MenuID=" + MenuID + "&acmwordnum=" + acmWordNum + "&FormType=" + FormType;
+                    Redirect = "../" + MenuPath + "?MenuID=" + MenuID + "&acmwordnum=" + HttpUtility.UrlEncode(acmWordNum) + "&FormType=" + HttpUtility.UrlEncode(FormType);
                     if (FormName == "再簽")
                     {
-                        Redirect = "../" + MenuPath + "?MenuID=" + MenuID + "&acmwordnum=" + acmWordNum + "&acmNo1=" + acmNo1 + "&FormType=" + FormType;
+                        Redirect = "../" + MenuPath + "?MenuID=" + MenuID + "&acmwordnum=" + HttpUtility.UrlEncode(acmWordNum) + "&acmNo1=" + acmNo1 + "&FormType=" + HttpUtility.UrlEncode(FormType);
                     }
 
                 }
