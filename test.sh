@@ -22,7 +22,7 @@ sed -i 's/HPAGFC\.db/Sign.db/' "$T/test/Web.config"
 SITE=$T/hpagfc PORT=18080 ./start.sh > "$T/hpagfc.log" 2>&1 &
 SITE=$T/test PORT=18090 ./start.sh > "$T/test.log" 2>&1 &
 for port in 18080 18090; do
-    for i in $(seq 60); do curl -s -o /dev/null "http://127.0.0.1:$port/UI.Sign.Web/FrmSignProxy.aspx" && break; sleep 1; done
+    for i in $(seq 60); do curl -sf -o /dev/null "http://127.0.0.1:$port/UI.Sign.Web/FrmSignProxy.aspx" && break; sleep 1; done
 done
 
 # check PORT QUERY STATUS TEXT: the answer has that status and holds that text
