@@ -78,11 +78,9 @@ namespace UI.Sign.Web
 
                         //先作簡易處理，測試環境轉到新網址
                         var SqlDbConnStr = System.Web.Configuration.WebConfigurationManager.ConnectionStrings["SqlDbConnStr"].ToString();
-                        bool blxxx = false;
-                        if (SqlDbConnStr.Contains("HPAGFC")) { blxxx = true; }
 
                         //如果連線字串為HPAGFC則不轉址，否則轉至測試新網址
-                        if (!blxxx)
+                        if (!SqlDbConnStr.Contains("HPAGFC"))
                         {
                             int intParamCount = 0;
                             string urlParam = "";
