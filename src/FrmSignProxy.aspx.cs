@@ -225,7 +225,6 @@ namespace UI.Sign.Web
 
         private DataTable GetMenuData()
         {
-            DataTable dt;
             DB.Sign.DAT.Sign tmpSign = new DB.Sign.DAT.Sign();
             Dictionary<string, string> pList = new Dictionary<string, string>();
             pList.Add("acmDataSoure", acmDataSoure);//公務 or 基金
@@ -233,18 +232,15 @@ namespace UI.Sign.Web
             pList.Add("modType", modType);
             pList.Add("DataType", DataType);        //委辦
 
-            dt = tmpSign.SelectSysMenuData(pList);
-            return dt;
+            return tmpSign.SelectSysMenuData(pList);
 
         }
 
         private DataTable GetActData()
         {
             int yearlist = ToolsFun.StrFun.atoi(Session["default_Year"]);
-            DataTable dt;
             DB.Sign.DAT.Sign tmpSign = new DB.Sign.DAT.Sign();
-            dt = tmpSign.SelectActMainData(yearlist, acmWordNum, acmNo1);
-            return dt;
+            return tmpSign.SelectActMainData(yearlist, acmWordNum, acmNo1);
         }
 
 
